@@ -115,6 +115,9 @@ namespace FenroTix
 		internal static int GetHardDriveID()
 		{
 			String sDrive = Environment.SystemDirectory;
+			// Mono names no system directory: there the system drive is the file system's root
+			if (sDrive.Length == 0)
+				sDrive = "/";
 			String pathRoot = System.IO.Path.GetPathRoot(sDrive);
 
 			uint serNumber, maxCompLen, volFlags;

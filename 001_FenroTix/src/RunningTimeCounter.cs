@@ -46,7 +46,7 @@ namespace FenroTix
 		{
 		}
 
-		public ProductListing[] GetProductListings()
+		public static ProductListing[] GetProductListings()
 		{
 			return (ProductListing[])s_products.ToArray(
 				typeof(ProductListing));

@@ -35,6 +35,27 @@ namespace LanreVo
 			return wait.WaitOne(timeout, false); 
 		}
 
+		/// <summary>
+		/// Called by the code doing the work when it is done: keeps the result, sets the finish
+		/// handle and raises StatusChanged.
+		/// </summary>
+		public void SetResult(object result)
+		{
+			this.result = result; 
+			wait.Set(); 
+			InvokeStatusChanged(); 
+		}
+		/// <summary>
+		/// Called by the code doing the work when it failed: the failure is kept for Exception
+		/// and Result, the finish handle is set and StatusChanged raised.
+		/// </summary>
+		public void SetException(Exception exception)
+		{
+			this.exc = exception; 
+			wait.Set(); 
+			InvokeStatusChanged(); 
+		}
+
 		public WaitHandle WaitHandle { get { return wait; } }
 		public Exception Exception { get { return exc; } }
 
