@@ -29,7 +29,7 @@ namespace PriroRix
 		/// </summary>
 		/// <param name="processID">The Process ID</param>
 		/// <returns>The array of window handles</returns>
-		public IntPtr[] GetTopLevelWindowsForProcessID(uint processID)
+		public static IntPtr[] GetTopLevelWindowsForProcessID(uint processID)
 		{
 			//get the desktop windows
 			IntPtr[] windows = USER32Helper.EnumChildWindows(USER32.GetDesktopWindow());
@@ -51,7 +51,7 @@ namespace PriroRix
 		/// <summary>
 		/// Same scan as the top-level search, further filtered to windows shown on the taskbar.
 		/// </summary>
-		public IntPtr[] GetTaskbarWindowsForProcessID(uint processID)
+		public static IntPtr[] GetTaskbarWindowsForProcessID(uint processID)
 		{
 			//get the desktop windows
 			IntPtr[] windows = USER32Helper.EnumChildWindows(USER32.GetDesktopWindow());
