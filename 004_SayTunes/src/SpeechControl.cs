@@ -3,8 +3,6 @@ using System.Windows.Forms;
 
 namespace SayTunes
 {
-	public delegate void WordRecognizedEventHandler(SpeechLib.ISpeechRecoResult result);
-	public delegate void AudioLevelEventHandler(int audioLevel);
 	/// <summary>
 	/// Relays recognition and audio-level callbacks from the shared SAPI context to this class's
 	/// own events.
@@ -16,6 +14,30 @@ namespace SayTunes
 
 		public event WordRecognizedEventHandler WordRecognized;
 		public event AudioLevelEventHandler AudioLevel;
+
+		/// <summary>
+		/// Creates the shared recognition context, asks for its recognition and audio-level events
+		/// and activates one rule made of the given phrases.
+		/// </summary>
+		public void Start(string[] phrases)
+		{
+			recoContext = new SpeechLib.SpSharedRecoContext();
+			recoContext.Recognition += new SpeechLib._ISpeechRecoContextEvents_RecognitionEventHandler(recoContext_Recognition);
+			recoContext.AudioLevel += new SpeechLib._ISpeechRecoContextEvents_AudioLevelEventHandler(recoContext_AudioLevel);
+			recoContext.EventInterests = SpeechLib.SpeechRecoEvents.SRERecognition | SpeechLib.SpeechRecoEvents.SREAudioLevel;
+
+			grammar = recoContext.CreateGrammar(0);
+			SpeechLib.ISpeechGrammarRule rule = grammar.Rules.Add("Phrases",
+				SpeechLib.SpeechRuleAttributes.SRATopLevel | SpeechLib.SpeechRuleAttributes.SRADynamic, 1);
+			object propertyValue = "";
+			foreach (string phrase in phrases)
+			{
+				rule.InitialState.AddWordTransition(null, phrase, " ", SpeechLib.SpeechGrammarWordType.SGLexical,
+					phrase, 0, ref propertyValue, 1.0f);
+			}
+			grammar.Rules.Commit();
+			grammar.CmdSetRuleState("Phrases", SpeechLib.SpeechRuleState.SGDSActive);
+		}
 		
 		private void recoContext_AudioLevel(int StreamNumber, object StreamPosition, int AudioLevel)
 		{

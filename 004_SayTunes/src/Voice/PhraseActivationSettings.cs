@@ -98,6 +98,35 @@ namespace SayTunes.Voice
 	}
 
 	/// <summary>
+	/// The least volume (SAPI's audio level, 0 to 100) and engine confidence at which a phrase
+	/// runs its commands.
+	/// </summary>
+	public class PhraseActivationSettings
+	{
+		private string phrase;
+		private int minVolumeLevel;
+		private float minConfidenceLevel;
+
+		public string Phrase
+		{
+			get { return phrase; }
+			set { phrase = value; }
+		}
+
+		public int MinVolumeLevel
+		{
+			get { return minVolumeLevel; }
+			set { minVolumeLevel = value; }
+		}
+
+		public float MinConfidenceLevel
+		{
+			get { return minConfidenceLevel; }
+			set { minConfidenceLevel = value; }
+		}
+	}
+
+	/// <summary>
 	/// Wrapper that gives the settings array a single root object for the saved file.
 	/// </summary>
 	public class PhraseActivationSettingsList
