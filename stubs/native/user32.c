@@ -151,7 +151,7 @@ Window WindowFromPoint(POINT pt)
 	if (!begin())
 		return 0;
 	w = DefaultRootWindow(dpy);
-	/* descend to the deepest viewable window under the point */
+	/* descend to the deepest viewable window under the point; none over the bare desktop */
 	while (XTranslateCoordinates(dpy, DefaultRootWindow(dpy), w, pt.x, pt.y, &x, &y, &child) && child)
 		found = w = child;
 	end();
@@ -309,11 +309,13 @@ static void *new_bitmap(int width, int height)
 void *GetWindowDC(Window w)
 {
 	void *graphics = 0;
+	XWindowAttributes a;
 	start_gdiplus();
 	if (!begin())
 		return 0;
+	int ok = XGetWindowAttributes(dpy, w, &a) && GdipCreateFromXDrawable_linux(w, dpy, &graphics) == 0;
 	end();
-	if (GdipCreateFromXDrawable_linux(w, dpy, &graphics) != 0)
+	if (!ok)
 		return 0;
 	DC *d = add_dc();
 	d->graphics = graphics;
@@ -326,9 +328,10 @@ int ReleaseDC(Window w, void *hdc)
 	DC *d = find_dc(hdc);
 	if (d == 0 || d->graphics == 0)
 		return 0;
+	begin();
 	GdipDeleteGraphics(d->graphics);
+	end();
 	remove_dc(d);
-	XFlush(dpy);
 	return 1;
 }
 
