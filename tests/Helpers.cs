@@ -76,7 +76,8 @@ namespace SayTunes.Tests
 			{
 				Form[] forms = OpenForms();
 				for (int i = forms.Length - 1; i >= 0; i--)
-					forms[i].BeginInvoke(new MethodInvoker(forms[i].Close));
+					if (forms[i].IsHandleCreated)
+						forms[i].BeginInvoke(new MethodInvoker(forms[i].Close));
 				Finish(done, failure);
 			}
 		}
@@ -240,11 +241,11 @@ namespace SayTunes.Tests
 			Process.Start("chmod", "+x " + path).WaitForExit();
 		}
 
+		static string root = Path.Combine(Path.GetTempPath(), "saytunes-tests-" + Guid.NewGuid().ToString("N"));
+
 		public static string Create()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "saytunes-tests-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			return dir;
+			return Directory.CreateDirectory(Path.Combine(root, Guid.NewGuid().ToString("N"))).FullName;
 		}
 	}
 }

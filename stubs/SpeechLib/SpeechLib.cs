@@ -132,6 +132,7 @@ namespace SpeechLib
 	class Grammar : ISpeechRecoGrammar, ISpeechGrammarRules
 	{
 		internal List<Rule> RuleList = new List<Rule>();
+		internal SpSharedRecoContext Context;
 
 		public ISpeechGrammarRules Rules { get { return this; } }
 
@@ -154,6 +155,8 @@ namespace SpeechLib
 				foreach (Rule rule in RuleList)
 					if (Name == null || rule.name == Name)
 						rule.Active = State == SpeechRuleState.SGDSActive;
+			if (State == SpeechRuleState.SGDSActive)
+				Context.Listen();
 		}
 	}
 
@@ -167,22 +170,32 @@ namespace SpeechLib
 		private List<Grammar> grammars = new List<Grammar>();
 		private SynchronizationContext creatorContext;
 		private int streamPosition;
+		private Thread listener;
 
-		/// <summary>
-		/// Starts listening to standard input.
-		/// </summary>
 		public SpSharedRecoContext()
 		{
 			creatorContext = SynchronizationContext.Current;
-			TextReader input = Console.In;
-			Thread listener = new Thread(delegate()
+		}
+
+		/// <summary>
+		/// Starts listening to standard input once a rule is active.
+		/// </summary>
+		internal void Listen()
+		{
+			lock (Sync)
 			{
-				string line;
-				while ((line = input.ReadLine()) != null)
-					Hear(line);
-			});
-			listener.IsBackground = true;
-			listener.Start();
+				if (listener != null)
+					return;
+				TextReader input = Console.In;
+				listener = new Thread(delegate()
+				{
+					string line;
+					while ((line = input.ReadLine()) != null)
+						Hear(line);
+				});
+				listener.IsBackground = true;
+				listener.Start();
+			}
 		}
 
 		public SpeechRecoEvents EventInterests
@@ -194,6 +207,7 @@ namespace SpeechLib
 		public ISpeechRecoGrammar CreateGrammar(object GrammarId)
 		{
 			Grammar grammar = new Grammar();
+			grammar.Context = this;
 			lock (Sync)
 				grammars.Add(grammar);
 			return grammar;
