@@ -211,7 +211,7 @@ namespace SayTunes.Tests
 		}
 
 		[Fact]
-		public void PublicCommandsWorkFromACallersSide()
+		public void WaitCallbackCommandHandsItsStateToTheCallback()
 		{
 			object handed = null;
 			WaitCallbackVoiceCommand callback = new WaitCallbackVoiceCommand("Say hi", "state");
@@ -220,12 +220,20 @@ namespace SayTunes.Tests
 			callback.Execute();
 			Assert.Equal("state", handed);
 			Assert.Equal("Say hi", callback.Description);
+		}
 
+		[Fact]
+		public void LaunchBrowserCommandOpensTheUrlInTheDefaultBrowser()
+		{
 			Assert.Equal("http://example.test/help", FakeBrowser.Open(delegate
 			{
 				new LaunchBrowserVoiceCommand("Help", "http://example.test/help").Execute();
 			}));
+		}
 
+		[Fact]
+		public void LaunchProgramCommandStartsTheProgram()
+		{
 			string dir = TempDir.Create();
 			string program = Path.Combine(dir, "program.sh");
 			TempDir.Script(program, "touch " + Path.Combine(dir, "started"));
