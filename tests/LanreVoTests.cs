@@ -94,7 +94,7 @@ namespace SayTunes.Tests
 
 			Thread worker = new Thread(delegate() { Thread.Sleep(50); tracker.SetResult(42); });
 			worker.Start();
-			tracker.WaitUntilFinished();
+			Assert.True(tracker.WaitUntilFinished(5000));
 			worker.Join();
 			Assert.True(tracker.IsFinished);
 			Assert.Equal(42, tracker.Result);
