@@ -73,12 +73,17 @@ namespace iTunesLib
 
 	class Collection<T> : IITTrackCollection, IITPlaylistCollection
 	{
-		internal List<T> Items = new List<T>();
+		List<T> items;
+
+		internal Collection(List<T> items)
+		{
+			this.items = items;
+		}
 
 		public IEnumerator GetEnumerator()
 		{
 			// a copy, so the caller may delete or add while it enumerates
-			return Items.ToArray().GetEnumerator();
+			return items.ToArray().GetEnumerator();
 		}
 	}
 
@@ -105,9 +110,10 @@ namespace iTunesLib
 		}
 	}
 
-	class Playlist : Collection<Track>, IITUserPlaylist
+	class Playlist : IITUserPlaylist
 	{
 		internal iTunesAppClass App;
+		internal List<Track> Items = new List<Track>();
 		internal string name;
 		internal int ID;
 		internal ITPlaylistKind kind;
@@ -116,7 +122,7 @@ namespace iTunesLib
 		public int playlistID { get { return ID; } }
 		public int sourceID { get { return iTunesAppClass.LibrarySourceID; } }
 		public ITPlaylistKind Kind { get { return kind; } }
-		public IITTrackCollection Tracks { get { return this; } }
+		public IITTrackCollection Tracks { get { return new Collection<Track>(Items); } }
 
 		public void PlayFirstTrack()
 		{
@@ -133,7 +139,7 @@ namespace iTunesLib
 
 		public void Delete()
 		{
-			App.Playlists.Items.Remove(this);
+			App.Playlists.Remove(this);
 			App.Say("deleted playlist \"" + name + "\"");
 		}
 	}
@@ -142,7 +148,7 @@ namespace iTunesLib
 	{
 		internal const int LibrarySourceID = 1;
 		internal Playlist Library;
-		internal Collection<Playlist> Playlists = new Collection<Playlist>();
+		internal List<Playlist> Playlists = new List<Playlist>();
 		Playlist playing;
 		int playingIndex = -1;
 		bool isPlaying;
@@ -204,7 +210,7 @@ namespace iTunesLib
 						}
 				}
 			}
-			Say("library loaded: " + Library.Items.Count + " tracks, " + (Playlists.Items.Count - 1) + " playlists");
+			Say("library loaded: " + Library.Items.Count + " tracks, " + (Playlists.Count - 1) + " playlists");
 		}
 
 		/// <summary>
@@ -231,7 +237,7 @@ namespace iTunesLib
 			playlist.name = name;
 			playlist.ID = id;
 			playlist.kind = kind;
-			Playlists.Items.Add(playlist);
+			Playlists.Add(playlist);
 			return playlist;
 		}
 
@@ -251,7 +257,7 @@ namespace iTunesLib
 		}
 
 		public IITSource LibrarySource { get { return this; } }
-		IITPlaylistCollection IITSource.Playlists { get { return Playlists; } }
+		IITPlaylistCollection IITSource.Playlists { get { return new Collection<Playlist>(Playlists); } }
 		public IITPlaylist LibraryPlaylist { get { return Library; } }
 
 		public IITTrack CurrentTrack
@@ -272,7 +278,7 @@ namespace iTunesLib
 		public IITPlaylist CreatePlaylist(string playlistName)
 		{
 			int id = 0;
-			foreach (Playlist p in Playlists.Items)
+			foreach (Playlist p in Playlists)
 				id = Math.Max(id, p.ID);
 			Say("created playlist \"" + playlistName + "\"");
 			return NewPlaylist(playlistName, id + 1, ITPlaylistKind.ITPlaylistKindUser);
@@ -280,7 +286,7 @@ namespace iTunesLib
 
 		public object GetITObjectByID(int sourceID, int playlistID, int trackID, int databaseID)
 		{
-			foreach (Playlist playlist in Playlists.Items)
+			foreach (Playlist playlist in Playlists)
 				if (sourceID == LibrarySourceID && playlist.ID == playlistID)
 					return playlist.Items.Find(delegate(Track t) { return t.ID == trackID && t.ID == databaseID; });
 			return null;
