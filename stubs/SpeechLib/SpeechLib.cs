@@ -220,8 +220,8 @@ namespace SpeechLib
 
 		private void Hear(string line)
 		{
-			int level = 100;
-			float confidence = 1.0f;
+			int level;
+			float confidence;
 			string text = line;
 			string[] parts = line.Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries);
 			if (parts.Length == 3 && int.TryParse(parts[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out level)
@@ -233,12 +233,13 @@ namespace SpeechLib
 				confidence = 1.0f;
 			}
 
+			string heard = Normalize(text);
 			RecoResult result = null;
 			lock (Sync)
 				foreach (Grammar grammar in grammars)
 					foreach (Rule rule in grammar.RuleList)
 						foreach (string phrase in rule.Phrases)
-							if (result == null && rule.Active && Normalize(phrase) == Normalize(text))
+							if (result == null && rule.Active && Normalize(phrase) == heard)
 								result = new RecoResult(rule.name, phrase, confidence);
 
 			object position = ++streamPosition;
