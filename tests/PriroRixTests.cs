@@ -40,6 +40,22 @@ namespace SayTunes.Tests
 				Assert.Empty(ProcessHelper.GetTopLevelWindowsForProcessID(OwnProcessID + 100000));
 				Assert.Equal(0u, ProcessHelper.GetProcessIDForWindow(new IntPtr(0x7ffffff)));
 
+				IntPtr[] offTaskbar = Ui.On(form, delegate
+				{
+					Form tool = NewForm(Color.Green, 300, 30), hidden = NewForm(Color.Gray, 300, 220);
+					tool.FormBorderStyle = FormBorderStyle.FixedToolWindow;
+					hidden.ShowInTaskbar = false;
+					tool.Show();
+					hidden.Show();
+					return new IntPtr[] { WindowHelper.GetTopLevelParentWindow(tool.Handle), WindowHelper.GetTopLevelParentWindow(hidden.Handle) };
+				});
+				foreach (IntPtr window in offTaskbar)
+				{
+					Assert.True(USER32.IsWindowVisible(window));
+					Assert.DoesNotContain(window, ProcessHelper.GetTaskbarWindowsForProcessID(OwnProcessID));
+				}
+				Assert.Contains(topLevel, ProcessHelper.GetTaskbarWindowsForProcessID(OwnProcessID));
+
 				Ui.On(form, delegate { form.Hide(); });
 				Assert.DoesNotContain(topLevel, ProcessHelper.GetTaskbarWindowsForProcessID(OwnProcessID));
 			});

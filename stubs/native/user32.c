@@ -9,6 +9,7 @@
 #include <string.h>
 #include <unistd.h>
 #include <X11/Xlib.h>
+#include <X11/Xatom.h>
 #include <X11/Xutil.h>
 #include <X11/extensions/XRes.h>
 
@@ -195,14 +196,32 @@ Window GetWindow(Window w, unsigned command)
 	return owner;
 }
 
-/* GWL_EXSTYLE: an override-redirect window (menu, tooltip, popup) is a tool window */
+/* whether the window's atom list property holds the atom named value */
+static int has_atom(Window w, const char *property, const char *value)
+{
+	Atom type, want = XInternAtom(dpy, value, False), *atoms = 0;
+	int format, found = 0;
+	unsigned long count = 0, left, i;
+	if (XGetWindowProperty(dpy, w, XInternAtom(dpy, property, False), 0, 32, False, XA_ATOM,
+			&type, &format, &count, &left, (unsigned char **)&atoms) == Success && atoms) {
+		for (i = 0; i < count; i++)
+			found |= atoms[i] == want;
+		XFree(atoms);
+	}
+	return found;
+}
+
+/* GWL_EXSTYLE: an override-redirect window (menu, tooltip, popup), a utility window and a window
+ * kept off the taskbar are tool windows */
 int GetWindowLong(Window w, int index)
 {
 	XWindowAttributes a;
 	int style = 0;
 	if (!begin())
 		return 0;
-	if (XGetWindowAttributes(dpy, w, &a) && a.override_redirect)
+	if ((XGetWindowAttributes(dpy, w, &a) && a.override_redirect)
+			|| has_atom(w, "_NET_WM_WINDOW_TYPE", "_NET_WM_WINDOW_TYPE_UTILITY")
+			|| has_atom(w, "_NET_WM_STATE", "_NET_WM_STATE_SKIP_TASKBAR"))
 		style = 0x80;
 	end();
 	return style;
