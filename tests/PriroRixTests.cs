@@ -50,11 +50,11 @@ namespace SayTunes.Tests
 					return new IntPtr[] { WindowHelper.GetTopLevelParentWindow(tool.Handle), WindowHelper.GetTopLevelParentWindow(hidden.Handle) };
 				});
 				foreach (IntPtr window in offTaskbar)
-				{
 					Assert.True(USER32.IsWindowVisible(window));
-					Assert.DoesNotContain(window, ProcessHelper.GetTaskbarWindowsForProcessID(OwnProcessID));
-				}
-				Assert.Contains(topLevel, ProcessHelper.GetTaskbarWindowsForProcessID(OwnProcessID));
+				IntPtr[] taskbar = ProcessHelper.GetTaskbarWindowsForProcessID(OwnProcessID);
+				foreach (IntPtr window in offTaskbar)
+					Assert.DoesNotContain(window, taskbar);
+				Assert.Contains(topLevel, taskbar);
 
 				Ui.On(form, delegate { form.Hide(); });
 				Assert.DoesNotContain(topLevel, ProcessHelper.GetTaskbarWindowsForProcessID(OwnProcessID));
