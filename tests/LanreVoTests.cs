@@ -79,6 +79,10 @@ namespace SayTunes.Tests
 			Assert.Equal("mix", read.Name);
 			Assert.Equal(new int[] { 3, 5 }, read.Values);
 			Assert.Throws<ArgumentNullException>(delegate { XmlSerializationHelper.SerializeToFile(null, file, false); });
+			// a bare file name is written to the current folder
+			XmlSerializationHelper.SerializeToFile(settings, "bare-settings.xml", false);
+			Assert.Equal("mix", ((Settings)XmlSerializationHelper.DeserializeFromFile(typeof(Settings), "bare-settings.xml")).Name);
+			File.Delete("bare-settings.xml");
 		}
 
 		[Fact]

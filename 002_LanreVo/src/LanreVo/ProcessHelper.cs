@@ -22,8 +22,8 @@ namespace LanreVo
 			}
 			startInfo.UseShellExecute = false; 
 			startInfo.RedirectStandardOutput = false; 
-			Process newProcess = Process.Start(startInfo); 
-			newProcess.WaitForExit(); 
+			using (Process newProcess = Process.Start(startInfo)) 
+				newProcess.WaitForExit(); 
 		}
 	}
 }

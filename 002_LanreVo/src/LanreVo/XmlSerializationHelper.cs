@@ -47,9 +47,8 @@ namespace LanreVo
 
 			// ensure directory exists - else exception 
 			string directory = Path.GetDirectoryName(filePath); 
-			// GetDirectoryName gives an empty string for a bare file name, which CreateDirectory
-			// rejects.
-			if (! Directory.Exists(directory)) Directory.CreateDirectory(directory); 
+			// GetDirectoryName gives an empty string for a bare file name: the current folder.
+			if (directory.Length > 0 && ! Directory.Exists(directory)) Directory.CreateDirectory(directory); 
 			using (Stream stream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
 			{
 				TextWriter tw = new StreamWriter(stream, Encoding.UTF8); 
