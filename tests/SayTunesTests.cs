@@ -152,7 +152,19 @@ namespace SayTunes.Tests
 				SayAndExpect("mute", "sound on");
 				SayAndExpect("play album evening songs", "deleted playlist \"SayTunes Playlist\"\niTunes: created playlist \"SayTunes Playlist\"");
 				SayAndExpect("play playlist dinner mix", "playing \"Candle Light\"");
+				// a track removed from iTunes after the phrases were built is skipped
+				Ui.On(form, delegate { new ITunesTrackVoiceCommand(new ITunesTrackInfo(new RemovedTrack())).Execute(); });
 			});
+		}
+
+		class RemovedTrack : iTunesLib.IITTrack
+		{
+			public string Name { get { return "Gone Home"; } }
+			public string Artist { get { return null; } }
+			public string Album { get { return null; } }
+			public int trackID { get { return 104; } }
+			public int TrackDatabaseID { get { return 104; } }
+			public void Play() { }
 		}
 
 		[Fact]

@@ -47,6 +47,7 @@ namespace SayTunes
 			{
 				lock (phraseToCommandTable)
 				{
+					commandList = (List<IVoiceCommand>) phraseToCommandTable[phrase];
 					if (commandList == null)
 					{
 						commandList = new List<IVoiceCommand>();

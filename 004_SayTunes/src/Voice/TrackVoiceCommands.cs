@@ -116,9 +116,9 @@ namespace SayTunes.Voice
             IITTrack track = (IITTrack)app.GetITObjectByID(sourceID, playlistID,
                 this.trackInfo.TrackID, this.trackInfo.TrackDatabaseID);
 
-            // Assumes the lookup succeeded; if the track has since been removed, track may be
-            // null.
-            track.Play();
+            // A track the lookup no longer finds is skipped.
+            if (track != null)
+                track.Play();
         }
 
         #endregion
