@@ -11,7 +11,7 @@ namespace PriroRix.UI
         private const int WM_MOUSEMOVE = 0x0200;
         private const int WM_LBUTTONUP = 0x0202;
 
-        private nint selectedWindow = IntPtr.Zero;
+        private IntPtr selectedWindow = IntPtr.Zero;
         // mouse button is down and the mouse has been captured
         private bool bIsDragging = false;
         private Cursor oldCursor;
@@ -178,9 +178,9 @@ namespace PriroRix.UI
         }
         #endregion
 
-        private nint GetWindowFromPoint(POINT pos)
+        private IntPtr GetWindowFromPoint(POINT pos)
         {
-            nint hWnd = USER32.WindowFromPoint(pos);
+            IntPtr hWnd = USER32.WindowFromPoint(pos);
             // With this on, moving between child windows of one top-level window raises no change
             // event.
             if (bTopLevelWindowsOnly)
@@ -194,7 +194,7 @@ namespace PriroRix.UI
             {
                 POINT pos = new POINT(Cursor.Position);
 
-                nint curWnd = GetWindowFromPoint(pos);
+                IntPtr curWnd = GetWindowFromPoint(pos);
                 // The old outline is erased before the new one is drawn, and handlers already see
                 // the new SelectedWindow.
                 if (curWnd != selectedWindow)
@@ -211,18 +211,17 @@ namespace PriroRix.UI
                 }
             }
         }
-        private void OutlineWindow(nint hWnd)
+        private void OutlineWindow(IntPtr hWnd)
         {
-            RECT rc, rcWindow;
-            USER32.GetWindowRect(hWnd, out rc);
+            RECT rcWindow;
             // Only width and height are used because a window DC's origin is the window's own
             // top-left corner, not the screen position GetWindowRect gives.
-            rcWindow = rc;
+            USER32.GetWindowRect(hWnd, out rcWindow);
 
             // flash the border
             int penWidth = 4;
 
-            nint hWndDC = USER32.GetWindowDC(hWnd);
+            IntPtr hWndDC = USER32.GetWindowDC(hWnd);
             if (hWndDC != IntPtr.Zero)
             {
                 // The rectangle is inset by half the pen width so the whole stroke lands inside
