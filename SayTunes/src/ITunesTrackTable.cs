@@ -149,7 +149,7 @@ namespace SayTunes
         /// <summary>
         /// Returns null for an unknown name, unlike the track lookups, which return empty arrays.
         /// </summary>
-        public ITunesPlaylistInfo GetPlaylistInfosForPlaylist(string playlist)
+        public ITunesPlaylistInfo GetPlaylistInfoForPlaylist(string playlist)
         {
             return (ITunesPlaylistInfo)playlistToPlaylistInfoTable[playlist];
         }

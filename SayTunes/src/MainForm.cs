@@ -67,7 +67,7 @@ namespace SayTunes
 			foreach (string playlist in trackTable.GetAllPlaylists())
 			{
 				voiceCommandSet.AddCommand("play playlist " + playlist,
-					new ITunesPlaylistVoiceCommand(trackTable.GetPlaylistInfosForPlaylist(playlist)));
+					new ITunesPlaylistVoiceCommand(trackTable.GetPlaylistInfoForPlaylist(playlist)));
 			}
 			foreach (ITunesControlOption controlOption in Enum.GetValues(typeof(ITunesControlOption)))
 			{
